@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using Xunit;
+using Geometry;
+using MathUtil;
+
+namespace MathUtil.Tests
+{
+   public class CovarianceTests
+   {
+      [Fact]
+      public void PointsGiveTheirCovarianceAndEigenSystem()
+      {
+         // +-(2,2,0), +-(1,-1,0), +-(0,0,1): mean 0, sums xx = yy = 10, xy = 6, zz = 2; over n-1 = 5
+         CovarianceMatrix3x3 cov = new CovarianceMatrix3x3();
+         cov.AddAll(new List<DoublePoint3D> {
+            new DoublePoint3D(2, 2, 0), new DoublePoint3D(-2, -2, 0), new DoublePoint3D(1, -1, 0),
+            new DoublePoint3D(-1, 1, 0), new DoublePoint3D(0, 0, 1), new DoublePoint3D(0, 0, -1) });
+
+         double[,] mat = cov.GetMat();
+         Assert.Equal(2, mat[0, 0], 10);
+         Assert.Equal(2, mat[1, 1], 10);
+         Assert.Equal(0.4, mat[2, 2], 10);
+         Assert.Equal(1.2, mat[0, 1], 10);
+         Assert.Equal(1.2, mat[1, 0], 10);
+         Assert.Equal(0, mat[0, 2], 10);
+         // eigenvalues 2 + 1.2, 2 - 1.2 and 0.4, with axes (1,1,0), (1,-1,0) and (0,0,1)
+         double[] ev = cov.GetEigenvals();
+         Assert.Equal(3.2, ev[0], 10);
+         Assert.Equal(0.8, ev[1], 10);
+         Assert.Equal(0.4, ev[2], 10);
+         DoubleVector3D[] axes = cov.GetEigenVectors();
+         Assert.Equal(1, Math.Abs(axes[0].Dot(new DoubleVector3D(1, 1, 0).Normalized())), 10);
+         Assert.Equal(1, Math.Abs(axes[1].Dot(new DoubleVector3D(1, -1, 0).Normalized())), 10);
+         Assert.Equal(1, Math.Abs(axes[2].z), 10);
+      }
+
+      [Fact]
+      public void SymmetricMatrixGivesTheSameEigenvalues()
+      {
+         CovarianceMatrix3x3 cov = new CovarianceMatrix3x3(new double[,] { { 2, 1.2, 0 }, { 1.2, 2, 0 }, { 0, 0, 0.4 } });
+
+         double[] ev = cov.GetEigenvals();
+
+         Assert.Equal(3.2, ev[0], 10);
+         Assert.Equal(0.8, ev[1], 10);
+         Assert.Equal(0.4, ev[2], 10);
+      }
+   }
+}
