@@ -184,7 +184,6 @@ namespace MathUtil.Transformation
 				V[1][i] = tp.y;
 			}
 			Matrix Lm = new Matrix(L);
-			Console.WriteLine("L:"+Lm.get(8,4));
 			// Duplicate source landmarks, or fewer than three non-collinear ones, make L singular.
 			Matrix Linv = Lm.inverse();
 			Matrix Vm = new Matrix(V);
@@ -207,6 +206,7 @@ namespace MathUtil.Transformation
 					affTArray3D[i][j] = affTArray[i][j];
 				}
 			}
+			affTArray3D[2] = new double[3];
 			affTArray3D[2][2] = 1;
 			affineTrans = new Transform3D();
 			for (int i = 0; i < affTArray3D.Length; i++)
