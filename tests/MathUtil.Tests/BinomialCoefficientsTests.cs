@@ -59,6 +59,9 @@ namespace MathUtil.Tests
 
          Assert.Equal((4 * 1 + 1 * 2) / 16.0, pinned.x);
          Assert.Equal((1 * 2 + 4 * 1 + 4 * 1 + 1 * 2) / 16.0, mirrored.x);
+         Assert.Equal(pinned.x, BinomialCoefficients.smoothPointListAtPosBinomial(points, 0, 5).x);
+         List<DoubleVector3D> vectors = points.ConvertAll(p => new DoubleVector3D(p));
+         Assert.Equal(pinned.x, BinomialCoefficients.smoothVectorListAtPosBinomial(vectors, 0, 5).x);
       }
    }
 }

@@ -46,5 +46,29 @@ namespace MathUtil.Tests
          Assert.Equal(0.8, ev[1], 10);
          Assert.Equal(0.4, ev[2], 10);
       }
+
+      [Fact]
+      public void WeightedPointsGiveTheWeightedMeanAndCovariance()
+      {
+         CovarianceMatrix3x3 cov = new CovarianceMatrix3x3();
+
+         cov.AddWeighted(new DoublePoint3D(0, 0, 0), 1);
+         cov.AddWeighted(new DoublePoint3D(2, 0, 0), 3);
+
+         // W = 4, sum x = 6, sum x^2 = 12: mean 1.5, (12 - 36/4)/(4 - 1) = 1
+         Assert.Equal(new[] { 1.5, 0, 0 }, cov.GetMean());
+         Assert.Equal(1, cov.GetMat()[0, 0], 12);
+         Assert.Equal(4, cov.GetNrEntries());
+      }
+
+      [Fact]
+      public void ProjectingOutAnAxisZeroesItsEigenvalue()
+      {
+         CovarianceMatrix cov = new CovarianceMatrix(new double[,] { { 4, 0, 0 }, { 0, 1, 0 }, { 0, 0, 0.5 } });
+
+         cov.projectOutVectorFromMat(new DoubleVector3D(2, 0, 0));
+
+         Assert.Equal(new[] { 1, 0.5, 0 }, cov.GetEigenvals());
+      }
    }
 }

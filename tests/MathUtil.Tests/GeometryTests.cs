@@ -43,6 +43,11 @@ namespace MathUtil.Tests
          Assert.Equal(1, local.x, 10);
          Assert.Equal(2, local.y, 10);
          Assert.Equal(3, local.z, 10);
+         // a direction is turned but not moved by the origin
+         AssertVector(0, 1, 0, cs.transformToWorld(new DoubleVector3D(1, 0, 0)));
+         AssertVector(1, 0, 0, cs.transformFromWorld(new DoubleVector3D(0, 1, 0)));
+         FloatPoint3D worldFloat = cs.transformToWorld(new FloatPoint3D(1, 2, 3));
+         Assert.Equal(0, worldFloat.Distance(new FloatPoint3D(-1, 3, 6)), 6);
       }
 
       [Fact]
@@ -56,6 +61,7 @@ namespace MathUtil.Tests
          // world x less its part along z = (0.5, 0, -0.5), normalised
          AssertVector(1 / Math.Sqrt(2), 0, -1 / Math.Sqrt(2), cs.XAxis);
          AssertVector(0, 1, 0, cs.YAxis);
+         AssertVector(0, 1, 0, cs.getXYPlaneVector(Math.PI / 2));
          // without a reference the axis of the smallest normal component, y, is taken
          AssertVector(0, 1, 0, new CoordinateSystem(normal).XAxis);
       }
