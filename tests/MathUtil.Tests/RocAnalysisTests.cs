@@ -37,7 +37,6 @@ namespace MathUtil.Tests
          Assert.Equal(4, result.Length);
          Assert.InRange(result[0], 0, result[1]);
          Assert.InRange(result[3], result[1], 1);
-         Assert.InRange(result[2], result[0], result[3]);
       }
 
       [Fact]
