@@ -260,8 +260,9 @@ namespace MathUtil
                         else
                         {
                             // The reflection about i turns offset -k into +k. For example, at i=0
-                            // with size 5, j=0 (offset -2) reads index 2.
-                            pIdx = i + bcoeffs.getBinomialCoefficientsNormalized().Length / 2 - j;
+                            // with size 5, j=0 (offset -2) reads index 2. On a list too short for
+                            // that, the reflected index is pinned to the last point.
+                            pIdx = System.Math.Min(i + bcoeffs.getBinomialCoefficientsNormalized().Length / 2 - j, centerline.Count - 1);
                         }
                     }
                     else if (pIdx > centerline.Count - 1)
@@ -272,7 +273,7 @@ namespace MathUtil
                         }
                         else
                         {
-                            pIdx = i + bcoeffs.getBinomialCoefficientsNormalized().Length / 2 - j;
+                            pIdx = System.Math.Max(i + bcoeffs.getBinomialCoefficientsNormalized().Length / 2 - j, 0);
                         }
                     }
                     p.x = p.x + centerline[pIdx].x * bcoeffs.getBinomialCoefficientsNormalized()[j];

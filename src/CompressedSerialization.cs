@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
+using System.Collections.Generic;
 using System.IO; 
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Xml.Serialization; 
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO.Compression;
@@ -10,6 +13,44 @@ namespace MathUtil
 {
 	public static class CompressedSerialization
 	{
+        /// <summary>
+        /// Binary loading resolves only the root type and the types of its serializable fields,
+        /// taken recursively; any other type in the file throws a SerializationException.
+        /// </summary>
+        private sealed class TypeBinder : SerializationBinder
+        {
+            private readonly HashSet<Type> allowedTypes = new HashSet<Type>();
+
+            public TypeBinder(Type root)
+            {
+                Allow(root);
+            }
+
+            private void Allow(Type t)
+            {
+                if (t == null || !allowedTypes.Add(t))
+                    return;
+                Allow(t.GetElementType());
+                foreach (Type g in t.GetGenericArguments())
+                    Allow(g);
+                for (Type b = t; b != null; b = b.BaseType)
+                    foreach (FieldInfo f in b.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsNotSerialized)
+                            Allow(f.FieldType);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                string simpleName = new AssemblyName(assemblyName).Name;
+                foreach (Type t in allowedTypes)
+                {
+                    if (t.FullName == typeName && t.Assembly.GetName().Name == simpleName)
+                        return t;
+                }
+                throw new SerializationException("unexpected type in file: " + typeName);
+            }
+        }
+
         /// <summary>
         /// Load object T from path in file system with a gzip compression. 
         /// </summary>
@@ -39,6 +80,7 @@ namespace MathUtil
                             // binary serialization
 
                             var binaryFormatter = new BinaryFormatter();
+                            binaryFormatter.Binder = new TypeBinder(typeof(T));
                             return (T)binaryFormatter.Deserialize(compress);
                         }
 

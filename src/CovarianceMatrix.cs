@@ -35,17 +35,17 @@ namespace MathUtil
       }
 
       /// <summary>
-      /// Only the upper triangle of m is copied, and the lower triangle stays zero. Because
-      /// calculated is set, CalcMat never runs, so the jacobi step sees this triangular matrix.
+      /// The upper triangle of m is copied and mirrored into the lower one. Because calculated is
+      /// set, CalcMat never runs, so the jacobi step sees this symmetric matrix.
       /// </summary>
-      public CovarianceMatrix(double[,] m)
+      public CovarianceMatrix(double[,] m) : this(m.GetLength(0))
       {
          this.mat = new double[m.GetLength(0), m.GetLength(1)];
          for (int i = 0; i < m.GetLength(0); i++)
          {
             for (int j = i; j < m.GetLength(1); j++)
             {
-               this.mat[i, j] = m[i, j];
+               this.mat[i, j] = this.mat[j, i] = m[i, j];
             }
          }
          this.calculated = true;
@@ -112,6 +112,7 @@ namespace MathUtil
          //mark as not calculated:
          this.calculated = false;
          this.jacobi = null;
+         this.accumVar = null;
       }
       public void CalcMat()
       {
@@ -135,14 +136,15 @@ namespace MathUtil
       /// </summary>
       public void projectOutVectorFromMat(Geometry.DoubleVector3D v)
       {
-         if (this.mat.GetLength(0) != 3 || this.mat.GetLength(1) != 3)
+         if (this.GetMat().GetLength(0) != 3 || this.mat.GetLength(1) != 3)
          {
             return;
          }
 
          v.Normalize();
-         // The cached jacobi is not cleared here, so eigen results stay stale until recalculate is
-         // called.
+         // The cached eigen results describe the old matrix, so they are cleared.
+         this.jacobi = null;
+         this.accumVar = null;
          double[,] Pij = new double[3, 3];
          Pij[0, 0] = 1.0 - v.x * v.x;
          Pij[1, 1] = 1.0 - v.y * v.y;

@@ -16,7 +16,7 @@ namespace MathUtil
       }
 
       /// <summary>
-      /// Uses the base copy of the upper triangle only.
+      /// Uses the base copy of the upper triangle, mirrored into the lower one.
       /// </summary>
       public CovarianceMatrix3x3(double[,] m) : base(m) 
    {

@@ -142,15 +142,25 @@ namespace MathUtil
          dd.set(0, 1, Tmatrix[1] / 2);
          dd.set(1, 0, Tmatrix[1] / 2);
          double[] doubles = dd.eig().getRealEigenvalues();
-         // The semi-axes come from the constant term over the eigenvalues of the quadratic form
-         // [[A, B/2], [B/2, C]]. a is paired with doubles[1] and b with doubles[0].
-         a = Math.Sqrt(Math.Abs(-Tmatrix[Tmatrix.Length - 1] / doubles[1]));
-         b = Math.Sqrt(Math.Abs(-Tmatrix[Tmatrix.Length - 1] / doubles[0]));
+         // The constant term of the conic, taken at the ellipse's center (x0, y0), where the
+         // linear terms D and E vanish: F + (D x0 + E y0) / 2.
+         double f = Tmatrix[Tmatrix.Length - 1];
+         if (calcTranslation)
+         {
+            double det = 4 * Tmatrix[0] * Tmatrix[2] - Tmatrix[1] * Tmatrix[1];
+            double x0 = (Tmatrix[1] * Tmatrix[4] - 2 * Tmatrix[2] * Tmatrix[3]) / det;
+            double y0 = (Tmatrix[1] * Tmatrix[3] - 2 * Tmatrix[0] * Tmatrix[4]) / det;
+            f += (Tmatrix[3] * x0 + Tmatrix[4] * y0) / 2;
+         }
+         // The semi-axes come from the centered constant term over the eigenvalues of the
+         // quadratic form [[A, B/2], [B/2, C]]. a is paired with doubles[1] and b with doubles[0].
+         a = Math.Sqrt(Math.Abs(-f / doubles[1]));
+         b = Math.Sqrt(Math.Abs(-f / doubles[0]));
          aparam = Tmatrix;
          double ua = Tmatrix[0];
          double ub = Tmatrix[1];
-         ua /= Tmatrix[Tmatrix.Length - 1];
-         ub /= Tmatrix[Tmatrix.Length - 1];
+         ua /= f;
+         ub /= f;
 
          // The sign of ua is normalized so the conic is scaled consistently; ub is flipped with it
          // to keep the ratio.
@@ -161,13 +171,18 @@ namespace MathUtil
          }
          alpha = 0;
 
-         alpha = Math.Acos(Math.Sqrt((ua * Math.Pow(b, 2) - 1) / (Math.Pow(b, 2) / Math.Pow(a, 2) - 1)));
-         double x9 = Math.Sin(alpha) * Math.Cos(alpha);
-         // acos only returns [0, pi]. The sign of the xy term decides whether the rotation is
-         // negative.
-         if (Math.Sign(ub / (2 / Math.Pow(a, 2) - 2 / Math.Pow(b, 2))) * Math.Sign(x9) < 0)
+         // A circle (a == b) has no axis direction, so alpha stays 0. The ratio is cos²(alpha);
+         // it is kept within [0, 1], where rounding near 0° or 90° would take acos out of range.
+         if (a != b)
          {
-            alpha = -alpha;
+            alpha = Math.Acos(Math.Sqrt(Math.Max(0, Math.Min(1, (ua * Math.Pow(b, 2) - 1) / (Math.Pow(b, 2) / Math.Pow(a, 2) - 1)))));
+            double x9 = Math.Sin(alpha) * Math.Cos(alpha);
+            // acos only returns [0, pi]. The sign of the xy term decides whether the rotation is
+            // negative.
+            if (Math.Sign(ub / (2 / Math.Pow(a, 2) - 2 / Math.Pow(b, 2))) * Math.Sign(x9) < 0)
+            {
+               alpha = -alpha;
+            }
          }
 
 

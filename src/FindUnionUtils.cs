@@ -30,10 +30,15 @@ namespace MathUtil
 
       /// <summary>
       /// Union by rank. The negative values store -rank-ish heights, so a more negative value means
-      /// a taller tree. Both arguments must be roots. Equal heights deepen root1 by one.
+      /// a taller tree. Both arguments must be roots. Equal heights deepen root1 by one, and the
+      /// same root twice is left as it is.
       /// </summary>
       public static int unionSets(int[] labelFusion, int root1, int root2)
       {
+         if (root1 == root2)
+         {
+            return root1;
+         }
          if(labelFusion[root2] < labelFusion[root1])
          {
             labelFusion[root1] = root2;

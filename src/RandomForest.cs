@@ -1041,11 +1041,13 @@ namespace MathUtil
         {
             if (System.IO.File.Exists(fileName))
             {
-                Stream fsOpen = System.IO.File.OpenRead(fileName);
-                BinaryFormatter bf = new BinaryFormatter();
-                bf.Binder = new ForestBinder();
-                Forest forest = (Forest)bf.Deserialize(fsOpen);
-                fsOpen.Close();
+                Forest forest;
+                using (Stream fsOpen = System.IO.File.OpenRead(fileName))
+                {
+                    BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new ForestBinder();
+                    forest = (Forest)bf.Deserialize(fsOpen);
+                }
                 this.treeList = forest.trees;
                 this.nLabels = forest.nLabels;
                 this.RfMode = forest.rfMode;
@@ -1103,8 +1105,8 @@ namespace MathUtil
                 System.IO.FileStream stream = new System.IO.FileStream(fileName, System.IO.FileMode.Open);
                 System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(ForestForSaving));
                 // DTD processing is prohibited and no resolver is set, so the XML is read without
-                // fetching external entities.
-                XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
+                // fetching external entities. The reader closes the stream, also on an error.
+                XmlReaderSettings settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null, CloseInput = true };
                 using (XmlReader reader = XmlReader.Create(stream, settings))
                     forest = (ForestForSaving)serializer.Deserialize(reader);
                 stream.Close();
@@ -1223,7 +1225,8 @@ namespace MathUtil
             List<int>[] randomSamplePerTree = new List<int>[nNumberOfTrees];
             Parallel.For(0, nNumberOfTrees, (i) =>
                 {
-                    Random rnd = new Random();
+                    // Seeded apart, since generators made at the same tick would share a time seed.
+                    Random rnd = new Random(Guid.NewGuid().GetHashCode());
                     // A fixed seed i makes tree i reproducible across runs, whatever thread builds
                     // it.
                     if (fixedRndSeed)

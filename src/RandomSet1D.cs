@@ -33,15 +33,18 @@ namespace MathUtil
     }
 
     /// <summary>
-    /// Wrapper so that equal values still count as separate entries in the SortedSet.
+    /// Wrapper so that equal values still count as separate entries in the SortedSet: each one
+    /// carries its own id.
     /// </summary>
     private class UniqueVal
     {
       public double val;
+      public int id;
 
-      public UniqueVal( double val )
+      public UniqueVal( double val, int id )
       {
         this.val = val;
+        this.id = id;
       }
     }
 
@@ -57,8 +60,8 @@ namespace MathUtil
         {
           return 1;
         }
-        // Equal values are ordered by hash code so they are not collapsed as duplicates.
-        return arg0.GetHashCode( )-arg1.GetHashCode( );
+        // Equal values are ordered by id so they are not collapsed as duplicates.
+        return arg0.id.CompareTo( arg1.id );
       }
     }
 
@@ -71,7 +74,7 @@ namespace MathUtil
       SortedSet<UniqueVal> set = new SortedSet<UniqueVal>( new UniqueComparer( ) );
       foreach( double val in valueList )
       {
-        set.Add( new UniqueVal( val ) );
+        set.Add( new UniqueVal( val, set.Count ) );
       }
 
       List<double> sortedVals = new List<double>( );
@@ -173,7 +176,7 @@ namespace MathUtil
       meanVal /= valueList.Count( );
       sqrValMean = sqrValSum/valueList.Count( );
       // Population variance, E[x²] − E[x]², divided by n and not n−1. For {1,3}: 5 − 4 = 1.
-      variance = sqrValSum/valueList.Count( )-valSum*valSum/( valueList.Count( )*valueList.Count( ) );
+      variance = sqrValSum/valueList.Count( )-valSum*valSum/( (double)valueList.Count( )*valueList.Count( ) );
       stdDev = Math.Sqrt( variance );
       statisticValid = true;
     }

@@ -101,9 +101,8 @@ namespace MathUtil.GeometryReference
 			DoubleVector3D d12 = new DoubleVector3D(); // direction of the line
 			d12.Cross(v, vp);
 			double scalar = v.Dot(vp);
-			// Only catches a dot product near +1; opposite normals (dot -1) are not caught here
-			// and continue.
-			if(Math.Abs(1.0d-scalar) < 1e-15) // planes are parallel
+			// Catches a dot product near +1 or -1, so opposite normals count as parallel too.
+			if(Math.Abs(1.0d-Math.Abs(scalar)) < 1e-15) // planes are parallel
 				{
 				System.Console.WriteLine("pflh.cl.modeling.geometryReference.Plane.cut(): planes are parallel");
 				return null;
@@ -125,8 +124,7 @@ namespace MathUtil.GeometryReference
 					(Math.Abs(v.z) > 1e-10 || Math.Abs(vp.z)> 1e-10) && 
 					(Math.Abs(v.y) > 1e-10 || Math.Abs(v.z) > 1e-10) &&
 					(Math.Abs(vp.y) > 1e-10 || Math.Abs(vp.z) > 1e-10) &&
-					(Math.Abs(v.y-vp.y) > 1e-10) && (Math.Abs(v.z-vp.z) > 1e-10) &&
-					(Math.Abs(v.y-(-vp.y)) > 1e-10) && (Math.Abs(v.z-(-vp.z)) > 1e-10))
+					(Math.Abs(d12.x) > 1e-10))
 					{ // x may be 0 --> x = 0						
 					m.set(0, 0, v.y);
 					m.set(0, 1, v.z);
@@ -154,7 +152,7 @@ namespace MathUtil.GeometryReference
 					(Math.Abs(v.z) > 1e-10 || Math.Abs(vp.z)> 1e-10) && 
 					(Math.Abs(v.x) > 1e-10 || Math.Abs(v.z) > 1e-10) &&
 					(Math.Abs(vp.x) > 1e-10 || Math.Abs(vp.z) > 1e-10) &&
-					(Math.Abs(v.x-vp.x) > 1e-10) && (Math.Abs(v.z-vp.z) > 1e-10))
+					(Math.Abs(d12.y) > 1e-10))
 					{
 					m.set(0, 0, v.x);
 					m.set(0, 1, v.z);

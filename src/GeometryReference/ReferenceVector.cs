@@ -5,8 +5,8 @@ namespace MathUtil.GeometryReference
     public class ReferenceVector
         {
         /// <summary>
-        /// Null unless given by a constructor or the setter; the copy constructor passes the
-        /// source's value to DoublePoint3D.
+        /// Null unless given by a constructor or the setter; the copy constructor copies the
+        /// source's value, or keeps it null.
         /// </summary>
         private DoublePoint3D startPoint;
         private DoubleVector3D vec;
@@ -20,8 +20,8 @@ namespace MathUtil.GeometryReference
 
         public ReferenceVector(ReferenceVector refVec)
             {
-            vec = new DoubleVector3D(refVec.vec);
-            startPoint = new DoublePoint3D(refVec.startPoint);
+            vec = refVec.vec == null ? null : new DoubleVector3D(refVec.vec);
+            startPoint = refVec.startPoint == null ? null : new DoublePoint3D(refVec.startPoint);
             }
 
         public ReferenceVector(DoubleVector3D t, DoublePoint3D startPoint)

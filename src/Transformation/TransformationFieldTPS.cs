@@ -24,7 +24,7 @@ namespace MathUtil.Transformation
 		Transform3D affineTrans;
 		double[] xWeights, yWeights, zWeights;
 		
-		public TransformationFieldTPS(DoublePoint3D[] sourceLandmarks, DoublePoint3D[] targetLandmarks) : this(sourceLandmarks, targetLandmarks, 0) {}
+		public TransformationFieldTPS(DoublePoint3D[] sourceLandmarks, DoublePoint3D[] targetLandmarks) : this(sourceLandmarks, targetLandmarks, FUNCTION_TYPE_BOOKSTEIN2D) {}
 		public TransformationFieldTPS(DoublePoint3D[] sourceLandmarks, DoublePoint3D[] targetLandmarks, int radialFunctionType) : this(sourceLandmarks, targetLandmarks, radialFunctionType, 0.0) {}
 		
 		bool radialsOn = true;

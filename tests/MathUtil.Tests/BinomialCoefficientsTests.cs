@@ -63,5 +63,18 @@ namespace MathUtil.Tests
          List<DoubleVector3D> vectors = points.ConvertAll(p => new DoubleVector3D(p));
          Assert.Equal(pinned.x, BinomialCoefficients.smoothVectorListAtPosBinomial(vectors, 0, 5).x);
       }
+
+      [Fact]
+      public void MirroringOnAListShorterThanTheKernelStaysInTheList()
+      {
+         List<DoublePoint3D> points = new List<DoublePoint3D> { new DoublePoint3D(0, 0, 0), new DoublePoint3D(4, 0, 0) };
+
+         List<DoublePoint3D> mirrored = BinomialCoefficients.smoothPointListBinomial(points, 5, BinomialCoefficients.EndHandling.Mirroring);
+
+         // at the first point offsets -2..2 read x1, x1, x0, x1, x0 (mirrors past an end pinned to it)
+         Assert.Equal((1 * 4 + 4 * 4 + 4 * 4) / 16.0, mirrored[0].x);
+         // at the second point they read x1, x0, x1, x0, x0
+         Assert.Equal((1 * 4 + 6 * 4) / 16.0, mirrored[1].x);
+      }
    }
 }

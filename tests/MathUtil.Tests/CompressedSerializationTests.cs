@@ -32,6 +32,28 @@ namespace MathUtil.Tests
          Assert.Equal(new List<double> { 1.5, -2 }, file.Load<List<double>>(binary));
       }
 
+      [Serializable]
+      public class Marker
+      {
+         public static int loaded;
+
+         [System.Runtime.Serialization.OnDeserialized]
+         private void Count(System.Runtime.Serialization.StreamingContext context)
+         {
+            loaded++;
+         }
+      }
+
+      [Fact]
+      public void BinaryLoadReadsNoTypeOutsideTheRequestedOne()
+      {
+         string file = Path.Combine(folder, "marker.gz");
+         Assert.True(new Marker().Save(file, true));
+
+         Assert.Null(file.Load<List<double>>(true));
+         Assert.Equal(0, Marker.loaded);
+      }
+
       [Fact]
       public void MissingFolderOrFileGivesFalseOrDefault()
       {

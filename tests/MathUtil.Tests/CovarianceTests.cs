@@ -65,10 +65,45 @@ namespace MathUtil.Tests
       public void ProjectingOutAnAxisZeroesItsEigenvalue()
       {
          CovarianceMatrix cov = new CovarianceMatrix(new double[,] { { 4, 0, 0 }, { 0, 1, 0 }, { 0, 0, 0.5 } });
+         Assert.Equal(new[] { 4, 1, 0.5 }, cov.GetEigenvals());
 
          cov.projectOutVectorFromMat(new DoubleVector3D(2, 0, 0));
 
          Assert.Equal(new[] { 1, 0.5, 0 }, cov.GetEigenvals());
+      }
+
+      [Fact]
+      public void FullMatrixIsKeptSymmetricAndProjected()
+      {
+         // (1,1,0)/sqrt2 is an axis of this matrix with eigenvalue 3; projecting it out leaves
+         // [[0.5,-0.5,0],[-0.5,0.5,0],[0,0,1]]
+         CovarianceMatrix cov = new CovarianceMatrix(new double[,] { { 2, 1, 0 }, { 1, 2, 0 }, { 0, 0, 1 } });
+
+         Assert.Equal(1, cov.GetMat()[1, 0]);
+         cov.projectOutVectorFromMat(new DoubleVector3D(1, 1, 0));
+
+         double[,] mat = cov.GetMat();
+         Assert.Equal(0.5, mat[0, 0], 12);
+         Assert.Equal(-0.5, mat[0, 1], 12);
+         Assert.Equal(-0.5, mat[1, 0], 12);
+         Assert.Equal(1, mat[2, 2], 12);
+      }
+
+      [Fact]
+      public void AddedPointsCanBeProjectedBeforeTheMatrixIsRead()
+      {
+         // (1,0,0), (-1,0,0), (0,1,1): over n-1 = 2 the matrix is [[1,0,0],[0,1/3,1/3],[0,1/3,1/3]];
+         // without x its eigenvalues are 2/3, 0, 0
+         CovarianceMatrix cov = new CovarianceMatrix();
+         cov.Add(new double[] { 1, 0, 0 });
+         cov.Add(new double[] { -1, 0, 0 });
+         cov.Add(new double[] { 0, 1, 1 });
+
+         cov.projectOutVectorFromMat(new DoubleVector3D(1, 0, 0));
+
+         double[] ev = cov.GetEigenvals();
+         Assert.Equal(2 / 3.0, ev[0], 12);
+         Assert.Equal(0, ev[1], 12);
       }
    }
 }

@@ -28,6 +28,18 @@ namespace MathUtil.Tests
       }
 
       [Fact]
+      public void UnionWithinOneSetChangesNothing()
+      {
+         int[] labels = { -1, -1 };
+         FindUnionUtils.union(labels, 0, 1);
+
+         FindUnionUtils.union(labels, 1, 0);
+
+         Assert.Equal(new[] { -2, 0 }, labels);
+         Assert.Equal(0, FindUnionUtils.find(labels, 1));
+      }
+
+      [Fact]
       public void FindRootLabelFollowsAChain()
       {
          Hashtable fusion = new Hashtable { { 5, 3 }, { 3, 1 } };

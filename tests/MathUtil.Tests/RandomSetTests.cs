@@ -56,6 +56,20 @@ namespace MathUtil.Tests
       }
 
       [Fact]
+      public void LargeSetsKeepEverySampleAndTheirVariance()
+      {
+         RandomSet1D set = new RandomSet1D();
+         for (int i = 0; i < 200000; i++)
+         {
+            set.add(i % 2 * 2);
+         }
+
+         // values 0 and 2 in equal numbers: mean 1, E[x^2] - E[x]^2 = 2 - 1
+         Assert.Equal(1, set.getVariance(), 12);
+         Assert.Equal(200000, set.getSortedValueList().Count);
+      }
+
+      [Fact]
       public void TableOfNamedSets()
       {
          RandomSet1DTable table = new RandomSet1DTable();

@@ -33,6 +33,18 @@ namespace MathUtil.Tests
       }
    }
 
+   public class ReferenceVectorTests
+   {
+      [Fact]
+      public void CopyKeepsAMissingStartPoint()
+      {
+         ReferenceVector copy = new ReferenceVector(new ReferenceVector(new DoubleVector3D(1, 2, 3)));
+
+         Assert.Null(copy.StartPoint);
+         Assert.Equal(2, copy.Vector.y);
+      }
+   }
+
    public class ReferencePlaneTests
    {
       private static void AssertPoint(double x, double y, double z, DoublePoint3D p)
@@ -59,6 +71,21 @@ namespace MathUtil.Tests
          }
       }
 
+      [Theory]
+      [InlineData(0, 3, 4, 0, 3, -4, 1, 0, 0)]
+      [InlineData(3, 0, 4, 3, 0, -4, 0, 1, 0)]
+      public void CutOfPlanesWithAnEqualNormalComponent(double ax, double ay, double az, double bx, double by, double bz, double dx, double dy, double dz)
+      {
+         // 0.6 y + 0.8 z = 1 and 0.6 y - 0.8 z = 1 meet in the line y = 5/3, z = 0 (x likewise)
+         ReferencePlane first = new ReferencePlane(new DoubleVector3D(ax, ay, az), 1);
+         ReferencePlane second = new ReferencePlane(new DoubleVector3D(bx, by, bz), 1);
+
+         ReferenceLine line = first.cut(second);
+
+         Assert.Equal(1, Math.Abs(line.Direction.Dot(new DoubleVector3D(dx, dy, dz))), 10);
+         Assert.Equal(5 / 3.0, line.DistFromOrigin, 10);
+      }
+
       [Fact]
       public void CutOfPlanesThroughTheOriginIsAnAxis()
       {
@@ -72,6 +99,7 @@ namespace MathUtil.Tests
          Assert.Equal(0, zAxis.DistFromOrigin, 12);
          Assert.Equal(0, zAxis.Normal.Length(), 12);
          Assert.Null(z2.cut(new ReferencePlane(new DoubleVector3D(0, 0, 1), 5)));
+         Assert.Null(z2.cut(new ReferencePlane(new DoubleVector3D(0, 0, -1), 5)));
       }
 
       [Fact]

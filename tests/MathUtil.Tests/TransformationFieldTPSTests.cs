@@ -36,6 +36,17 @@ namespace MathUtil.Tests
          }
       }
 
+      [Fact]
+      public void TwoArgumentWarpMapsLandmarksOntoTheirTargets()
+      {
+         TransformationFieldTPS warp = new TransformationFieldTPS(source2D, target2D);
+
+         for (int i = 0; i < source2D.Length; i++)
+         {
+            Assert.Equal(0, warp.transform(source2D[i]).Distance(target2D[i]), 9);
+         }
+      }
+
       [Theory]
       [InlineData(TransformationFieldTPS.FUNCTION_TYPE_BOOKSTEIN2D)]
       [InlineData(TransformationFieldTPS.FUNCTION_TYPE_BOOKSTEIN3D)]
