@@ -111,8 +111,7 @@ namespace MathUtil
 				yValues[j] = 0;
 				zValues[j] = 0;
 
-				DoublePoint3D point10 = new DoublePoint3D(xValues[j], yValues[j], zValues[j]);
-				vertices.Add(point10);
+				vertices.Add(new DoublePoint3D(xValues[j], yValues[j], zValues[j]));
 			}
 
 			double[] parametrisedVector = calculateParametrisation(vertices, 0, 1);
@@ -275,8 +274,8 @@ namespace MathUtil
 					{
 						double a1 = (position - knotVector[i]) / (knotVector[i + j] - knotVector[i]);
 						double a2 = (knotVector[i + j + 1] - position) / (knotVector[i + j + 1] - knotVector[i + 1]);
-						double a1dot = ((j)) / (double)((knotVector[i + j] - knotVector[i]));
-						double a2dot = (-j) / (double)((knotVector[i + j + 1] - knotVector[i + 1]));
+						double a1dot = j / (knotVector[i + j] - knotVector[i]);
+						double a2dot = -j / (knotVector[i + j + 1] - knotVector[i + 1]);
 
 						if (Double.IsNaN(a1) || Double.IsNegativeInfinity(a1) || Double.IsPositiveInfinity(a1))
 						{
@@ -330,8 +329,8 @@ namespace MathUtil
 					{
 						double a1 = (position - knotVector[i]) / (knotVector[i + j] - knotVector[i]);
 						double a2 = (knotVector[i + j + 1] - position) / (knotVector[i + j + 1] - knotVector[i + 1]);
-						double a1dot = ((j)) / (double)((knotVector[i + j] - knotVector[i]));
-						double a2dot = (-j) / (double)((knotVector[i + j + 1] - knotVector[i + 1]));
+						double a1dot = j / (knotVector[i + j] - knotVector[i]);
+						double a2dot = -j / (knotVector[i + j + 1] - knotVector[i + 1]);
 
 
 						if (Double.IsNaN(a1) || Double.IsNegativeInfinity(a1) || Double.IsPositiveInfinity(a1))
@@ -520,19 +519,19 @@ namespace MathUtil
 			Matrix DeBoorMatrix = new Matrix(deBoorArray);
 
 
-			double[][] splineValues = new double[(int)(parametrisedVector[parametrisedVector.Length - 1] / stepSize) + 1][];
+			double[][] splineValues = new double[steps + 1][];
 			double[][] splineDerivativeValues = null;
 			double[][] splineSecondDerivativeValues = null;
 
 			if (calcDerivatives == true)
 			{
-				splineDerivativeValues = new double[(int)(parametrisedVector[parametrisedVector.Length - 1] / stepSize) + 1][];
-				splineSecondDerivativeValues = new double[(int)(parametrisedVector[parametrisedVector.Length - 1] / stepSize) + 1][];
+				splineDerivativeValues = new double[steps + 1][];
+				splineSecondDerivativeValues = new double[steps + 1][];
 			}
 
 			for (int j = 0; j <= steps; j++)
 			{
-				position = (double)((double)j / steps);
+				position = (double)j / steps;
 				List<List<double>> basisfun = calculateBSplineBasisfunction(knotVector, position);
 
 				List<double> lastlist = basisfun[order - 1];
@@ -708,7 +707,7 @@ namespace MathUtil
 
 
 
-				knotVector[i + order - 1] = (1 / (double)((order - 1))) * sum;
+				knotVector[i + order - 1] = (1 / (double)(order - 1)) * sum;
 
 
 			}
@@ -720,7 +719,7 @@ namespace MathUtil
 			double[] parametrisedVector = new double[vertices.Count];
 
 
-			if (interpolationType == 1)
+			if (interpolationType == INTERPOLATION_TYPE_Equidistant)
 			{
 				//Equidistent
 				double step = (endValue - startValue) / (double)(vertices.Count - 1);
@@ -730,7 +729,7 @@ namespace MathUtil
 					parametrisedVector[i] = startValue + i * step;
 				}
 			}
-			else if (interpolationType == 2)
+			else if (interpolationType == INTERPOLATION_TYPE_Chordal)
 			{
 				//Chordal
 				// step is normalized: 
@@ -757,7 +756,7 @@ namespace MathUtil
 				parametrisedVector[parametrisedVector.Length - 1] = endValue;
 
 			}
-			else if (interpolationType == 3)
+			else if (interpolationType == INTERPOLATION_TYPE_Centripetal)
 			{
 				//Centripedal
 				// step is normalized: 
@@ -796,7 +795,7 @@ namespace MathUtil
 			double[] parametrisedVector = new double[vertices.Count];
 
 
-			if (interpolationType == 1)
+			if (interpolationType == INTERPOLATION_TYPE_Equidistant)
 			{
 				//Equidistent
 				double step = (endValue - startValue) / (double)(vertices.Count - 1);
@@ -806,7 +805,7 @@ namespace MathUtil
 					parametrisedVector[i] = startValue + i * step;
 				}
 			}
-			else if (interpolationType == 2)
+			else if (interpolationType == INTERPOLATION_TYPE_Chordal)
 			{
 				//Chordal
 				// step is normalized: 
@@ -833,7 +832,7 @@ namespace MathUtil
 				parametrisedVector[parametrisedVector.Length - 1] = endValue;
 
 			}
-			else if (interpolationType == 3)
+			else if (interpolationType == INTERPOLATION_TYPE_Centripetal)
 			{
 				//Centripedal
 				// step is normalized: 
