@@ -84,17 +84,15 @@ namespace MathUtil
 
          bigTM = new Matrix(bigM);
          Matrix bigMt = bigTM.transpose();
-         Matrix t3 = new Matrix(dim, dim);
-
-         t3 = bigMt.times(bigTM);
+         Matrix scatterM = bigMt.times(bigTM);
 
          double[] evals = new double[dim];
 
-         for (int i = 0; i < t3.getRowDimension(); i++)
+         for (int i = 0; i < scatterM.getRowDimension(); i++)
          {
-            for (int j = 0; j < t3.getColumnDimension(); j++)
+            for (int j = 0; j < scatterM.getColumnDimension(); j++)
             {
-               d2[i * dim + j] = t3.get(i, j);
+               d2[i * dim + j] = scatterM.get(i, j);
             }
          }
          for (int i = 0; i < CMatrixM.getRowDimension(); i++)
@@ -113,16 +111,16 @@ namespace MathUtil
          Tmatrix = new double[dim];
          // Selects the last positive eigenvalue. If none is positive, Tmatrix stays all zero and
          // the values computed below are not meaningful.
-         int negEval = dim;
+         int posEval = dim;
          for (int i = 0; i < dim; i++)
          {
             if (evals[i] > 0)
             {
-               negEval = i;
+               posEval = i;
             }
          }
 
-         if (negEval >= dim)
+         if (posEval >= dim)
          {
             // no positive eigenvalue, there is no elliptic solution
             Console.WriteLine(" jsMath fitEllipse - No positive eigenvalue found \n");
@@ -132,7 +130,7 @@ namespace MathUtil
             // selects eigenvector corresponding to the positive eigenvalue
             for (int j = 0; j < dim; j++)
             {
-               Tmatrix[j] = Umat[j * dim + negEval];
+               Tmatrix[j] = Umat[j * dim + posEval];
             }
          }
 
@@ -141,7 +139,7 @@ namespace MathUtil
          dd.set(1, 1, Tmatrix[2]);
          dd.set(0, 1, Tmatrix[1] / 2);
          dd.set(1, 0, Tmatrix[1] / 2);
-         double[] doubles = dd.eig().getRealEigenvalues();
+         double[] quadEigenvalues = dd.eig().getRealEigenvalues();
          // The constant term of the conic, taken at the ellipse's center (x0, y0), where the
          // linear terms D and E vanish: F + (D x0 + E y0) / 2.
          double f = Tmatrix[Tmatrix.Length - 1];
@@ -153,9 +151,9 @@ namespace MathUtil
             f += (Tmatrix[3] * x0 + Tmatrix[4] * y0) / 2;
          }
          // The semi-axes come from the centered constant term over the eigenvalues of the
-         // quadratic form [[A, B/2], [B/2, C]]. a is paired with doubles[1] and b with doubles[0].
-         a = Math.Sqrt(Math.Abs(-f / doubles[1]));
-         b = Math.Sqrt(Math.Abs(-f / doubles[0]));
+         // quadratic form [[A, B/2], [B/2, C]]. a is paired with quadEigenvalues[1] and b with quadEigenvalues[0].
+         a = Math.Sqrt(Math.Abs(-f / quadEigenvalues[1]));
+         b = Math.Sqrt(Math.Abs(-f / quadEigenvalues[0]));
          aparam = Tmatrix;
          double ua = Tmatrix[0];
          double ub = Tmatrix[1];
@@ -176,10 +174,10 @@ namespace MathUtil
          if (a != b)
          {
             alpha = Math.Acos(Math.Sqrt(Math.Max(0, Math.Min(1, (ua * Math.Pow(b, 2) - 1) / (Math.Pow(b, 2) / Math.Pow(a, 2) - 1)))));
-            double x9 = Math.Sin(alpha) * Math.Cos(alpha);
+            double sinCos = Math.Sin(alpha) * Math.Cos(alpha);
             // acos only returns [0, pi]. The sign of the xy term decides whether the rotation is
             // negative.
-            if (Math.Sign(ub / (2 / Math.Pow(a, 2) - 2 / Math.Pow(b, 2))) * Math.Sign(x9) < 0)
+            if (Math.Sign(ub / (2 / Math.Pow(a, 2) - 2 / Math.Pow(b, 2))) * Math.Sign(sinCos) < 0)
             {
                alpha = -alpha;
             }
