@@ -129,11 +129,11 @@ namespace MathUtil
             var zj = anchors[ j ].Position;
             var deltaX = ( zi.x-zj.x );
             var deltaY = ( zi.y-zj.y );
-            var delta2 = Math.Sqrt( deltaX*deltaX + deltaY*deltaY );
+            var delta = Math.Sqrt( deltaX*deltaX + deltaY*deltaY );
 
             // Two anchors at the same (x,y) but not the same index give 0·(−∞) = NaN here. The
             // equations also become singular.
-            coef.set( i, j, delta2*delta2*Math.Log( delta2 ) );
+            coef.set( i, j, delta*delta*Math.Log( delta ) );
           }
         }
 
@@ -280,13 +280,12 @@ namespace MathUtil
     /// <returns>The normal vector of the surface at the specified surface position</returns>
     public DoubleVector3D ApproximateNormalVector( double x, double y, double deltaX, double deltaY )
     {
-      // Despite the names, these are first derivatives by central difference. The normal of
-      // z=f(x,y) is (−fx, −fy, 1).
-      double d2zdx2 = ( InterpolateHeight( x + deltaX, y ) - InterpolateHeight( x - deltaX, y ) )/( 2 * deltaX );
-      double d2zdy2 = ( InterpolateHeight( x, y + deltaY ) - InterpolateHeight( x, y - deltaY ) )/( 2 * deltaY );
+      // First derivatives by central difference. The normal of z=f(x,y) is (−fx, −fy, 1).
+      double dzdx = ( InterpolateHeight( x + deltaX, y ) - InterpolateHeight( x - deltaX, y ) )/( 2 * deltaX );
+      double dzdy = ( InterpolateHeight( x, y + deltaY ) - InterpolateHeight( x, y - deltaY ) )/( 2 * deltaY );
 
-      var A = -d2zdx2;
-      var C = -d2zdy2;
+      var A = -dzdx;
+      var C = -dzdy;
 
       return new DoubleVector3D( A, C, 1 ).Normalized( );
     }
