@@ -428,9 +428,8 @@ namespace MathUtil
                 int numRandomFeatures = Math.Max(1, (int)Math.Round(Math.Sqrt(nFeatures)));
                 if (randomFeatureSize > 0 && randomFeatureSize <= 1)
                     numRandomFeatures = Math.Max(1, (int)Math.Round(randomFeatureSize * nFeatures));
-                int bestFeature = -1;
+                int bestFeature = 0;
                 double overallBestPurity = double.MaxValue;
-                bestFeature = 0;
                 bestThreshold = 0;
                 int[] randomFeatures = getRandomSampleOutOfFeatures(numRandomFeatures, rnd, nFeatures);
                 for (int fi = 0; fi < numRandomFeatures; fi++)
@@ -492,10 +491,10 @@ namespace MathUtil
                         }
                         // Gini impurity of each side weighted by that side's size. Lower is
                         // better.
-                        double zwischeng = nBiggerThanThreshold * gini0 + nSmallerThanThreshold * gini1;
-                        if (zwischeng < bestPurity)
+                        double weightedGini = nBiggerThanThreshold * gini0 + nSmallerThanThreshold * gini1;
+                        if (weightedGini < bestPurity)
                         {
-                            bestPurity = zwischeng;
+                            bestPurity = weightedGini;
                             bestThresholdForThisFeature = currentThreshold;
                         }
 
@@ -715,12 +714,10 @@ namespace MathUtil
                     // feature with the largest ratio wins.
                     double currJ = meanDiff * meanDiff / (sigma[0] + sigma[1]);
                     meanDiff = Math.Sign(meanDiff);
-                    double localThreshold;
                     // The threshold is placed two standard deviations from the class-1 mean toward
                     // class 0. For mu1=5, sd1=1 and a lower mu0, the threshold is 3.
                     double bestFactor = 2;
-                    double tmpSigma1 = mu[1] - bestFactor * meanDiff * Math.Sqrt(sigma[1]);
-                    localThreshold = tmpSigma1;
+                    double localThreshold = mu[1] - bestFactor * meanDiff * Math.Sqrt(sigma[1]);
                     if (currJ > bestJ)
                     {
                         bestJ = currJ;
@@ -1208,7 +1205,7 @@ namespace MathUtil
             // Truncates: 0.67 of 100 vectors gives 67 per tree.
             int sizeOfRandomSample = (int)(randomSampleSize * data.Count);
             // Labels are assumed to be 0..max, so there are max+1 label slots.
-            nLabels = labels.ToList().Max() + 1;
+            nLabels = labels.Max() + 1;
             double[][] votesCounter = new double[data.Count][];
             for (int i = 0; i < data.Count; i++)
                 votesCounter[i] = new double[nLabels];
@@ -1279,13 +1276,13 @@ namespace MathUtil
                             maxAt = k;
                         }
                     }
-                    double sigmaMax = 0;
+                    double runnerUpVotes = 0;
                     for (int k = 0; k < nLabels; k++)
                     {
                         if (k != maxAt)
                         {
-                            if (votesCounter[cc][k] > sigmaMax)
-                                sigmaMax = votesCounter[cc][k];
+                            if (votesCounter[cc][k] > runnerUpVotes)
+                                runnerUpVotes = votesCounter[cc][k];
                         }
                     }
                     double confidence = 0;
@@ -1293,7 +1290,7 @@ namespace MathUtil
                     {
                         // Confidence is 1 minus the runner-up's share of the winner's votes. For 8
                         // votes against 2 it is 0.75.
-                        confidence = 1.0 - sigmaMax / maxVal;
+                        confidence = 1.0 - runnerUpVotes / maxVal;
                     }
                     oobLabels[cc] = maxAt;
                     oobConf[cc] = confidence;
@@ -1308,7 +1305,7 @@ namespace MathUtil
                 outofBagConfusionMatrix[oobLabels[i], labels[i]]++;
             }
             int nTotal = data.Count;
-            oobAccuracy = (double)correct / (double)nTotal;
+            oobAccuracy = (double)correct / nTotal;
             Console.WriteLine("OOB confusion matrix: ");
             for (int i = 0; i < nLabels; i++)
             {
@@ -1332,7 +1329,7 @@ namespace MathUtil
                 Console.Write($"{(outofBagConfusionMatrix[i, i]/sums[i]).ToString("0.00")}\t");
             }
             Console.WriteLine();
-            Console.WriteLine($"total {nTotal}  correct {correct}  ratio {((double)correct / (double)nTotal).ToString("0.00")}");
+            Console.WriteLine($"total {nTotal}  correct {correct}  ratio {((double)correct / nTotal).ToString("0.00")}");
             Console.WriteLine("---------------------------------------");
         } 
 
@@ -1365,7 +1362,7 @@ namespace MathUtil
                     maxAt = labelInTree;
                 }
             }
-            double divideBy = classProbs.ToList().Sum();
+            double divideBy = classProbs.Sum();
             // Normalization is skipped when no votes were cast, so the probabilities stay all zero
             // instead of becoming NaN.
             if (divideBy > 0)
@@ -1411,7 +1408,7 @@ namespace MathUtil
                     maxAt = labelInTree;
                 }
             }
-            double divideBy = classProbs.ToList().Sum();
+            double divideBy = classProbs.Sum();
             if (divideBy > 0)
             {
                 for (int labelInTree = 0; labelInTree < nLabels; labelInTree++)
