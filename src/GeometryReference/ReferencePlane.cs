@@ -190,8 +190,7 @@ namespace MathUtil.GeometryReference
 
 			double distFromOrigin = p.Length();
 
-			ReferenceLine l = new ReferenceLine(d12, p, distFromOrigin);
-			return l;
+			return new ReferenceLine(d12, p, distFromOrigin);
 			}
 
 		/// <summary>Calculates the Point with the cutting line of the given line and this object.</summary>
@@ -203,9 +202,7 @@ namespace MathUtil.GeometryReference
 			// null, so callers must test for NaN.
 			if(Math.Abs(e.Dot(normal)) < accuracy)
 				{
-				double arbitrary = double.NaN;
-				DoublePoint3D p3 = new DoublePoint3D(arbitrary, arbitrary, arbitrary);
-				return p3;
+				return new DoublePoint3D(double.NaN, double.NaN, double.NaN);
 				}
 			double distToCheck     = this.distToOrigin;
 			double distFromOrigin  = line.DistFromOrigin;
