@@ -236,19 +236,19 @@ namespace MathUtil
     {
       // Difference of the means divided by the standard deviation of the pooled data; the sign is
       // dropped.
-      double mean = dataNeg.Average( ) - dataPos.Average( );
-      List<double> datallist = new List<double>( dataPos );
-      datallist.AddRange( dataNeg );
-      double stddev = getStdev( datallist );
-      return Math.Abs( mean/stddev );
+      double meanDiff = dataNeg.Average( ) - dataPos.Average( );
+      List<double> allData = new List<double>( dataPos );
+      allData.AddRange( dataNeg );
+      double stddev = getStdev( allData );
+      return Math.Abs( meanDiff/stddev );
     }
 
     public static double getSeparation95( List<double> dataNeg, List<double> dataPos )
     {
       double gap = getMedian( dataNeg ) - getMedian( dataPos );
-      List<double> datallist = new List<double>( dataPos );
-      datallist.AddRange( dataNeg );
-      double range = getRange95( datallist );
+      List<double> allData = new List<double>( dataPos );
+      allData.AddRange( dataNeg );
+      double range = getRange95( allData );
       return Math.Abs( gap/range );
     }
   }
