@@ -63,7 +63,7 @@ namespace MathUtil
                 int ibit = x % 32;
                 // Bits are stored from the most significant end, so x%32 == 0 maps to bit 31 of
                 // the word.
-                return ((uint)2147483648u) >> ibit & word;
+                return 2147483648u >> ibit & word;
             }
             return 0;
         }
