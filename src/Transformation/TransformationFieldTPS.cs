@@ -137,14 +137,6 @@ namespace MathUtil.Transformation
 		protected void calcCoefficients2D()
 		{
 			Console.WriteLine("calcCoefficients2D");
-			double[][] Mr = new double[nrOfLandmarks][];
-			double[][] Mp = new double[nrOfLandmarks][];
-			for (int i = 0; i < nrOfLandmarks; i++)
-			{
-				Mr[i] = new double[nrOfLandmarks];
-				Mp[i] = new double[3];
-			}
-			
 			double[][] L = new double[nrOfLandmarks+3][];
 			for (int i = 0; i < nrOfLandmarks+3; i++)
 			{
@@ -161,9 +153,9 @@ namespace MathUtil.Transformation
 			for (int i = 0; i < nrOfLandmarks; i++)
 			{
 				DoublePoint3D sp = sourceLandmarks[i];
-				Mp[i][0] = 1;			L[i][nrOfLandmarks] = 1;		L[nrOfLandmarks][i] = 1;
-				Mp[i][1] = sp.x;			L[i][nrOfLandmarks+1] = sp.x;	L[nrOfLandmarks+1][i] = sp.x;
-				Mp[i][2] = sp.y;			L[i][nrOfLandmarks+2] = sp.y;	L[nrOfLandmarks+2][i] = sp.y;
+				L[i][nrOfLandmarks] = 1;		L[nrOfLandmarks][i] = 1;
+				L[i][nrOfLandmarks+1] = sp.x;	L[nrOfLandmarks+1][i] = sp.x;
+				L[i][nrOfLandmarks+2] = sp.y;	L[nrOfLandmarks+2][i] = sp.y;
 				for (int j = 0; j < nrOfLandmarks; j++)
 				{
 					// The diagonal of K takes the per-landmark regularisation instead of U(0). A
@@ -175,7 +167,6 @@ namespace MathUtil.Transformation
 						DoublePoint3D sp2 = sourceLandmarks[j];
 						v = radialFunction(sp, sp2);
 					}
-					Mr[i][j] = v;
 					L[i][j] = v;
 				}
 				
@@ -327,11 +318,9 @@ namespace MathUtil.Transformation
 			
 			bool debugSystem = false;
 			double[][] Ml = new double[nrOfLandmarks][];
-			double[][] Mp = new double[nrOfLandmarks][];
 			for (int i = 0; i < nrOfLandmarks; i++)
 			{
 				Ml[i] = new double[nrOfLandmarks];
-				Mp[i] = new double[4];
 			}
 			
 			double[][] L = new double[nrOfLandmarks+4][];
@@ -349,10 +338,10 @@ namespace MathUtil.Transformation
 			for (int i = 0; i < nrOfLandmarks; i++)
 			{
 				DoublePoint3D sp = sourceLandmarks[i];
-				Mp[i][0] = 1;			L[i][nrOfLandmarks] = 1;		L[nrOfLandmarks][i] = 1;
-				Mp[i][1] = sp.x;		L[i][nrOfLandmarks+1] = sp.x;	L[nrOfLandmarks+1][i] = sp.x;
-				Mp[i][2] = sp.y;		L[i][nrOfLandmarks+2] = sp.y;	L[nrOfLandmarks+2][i] = sp.y;
-				Mp[i][3] = sp.z;		L[i][nrOfLandmarks+3] = sp.z;	L[nrOfLandmarks+3][i] = sp.z;
+				L[i][nrOfLandmarks] = 1;		L[nrOfLandmarks][i] = 1;
+				L[i][nrOfLandmarks+1] = sp.x;	L[nrOfLandmarks+1][i] = sp.x;
+				L[i][nrOfLandmarks+2] = sp.y;	L[nrOfLandmarks+2][i] = sp.y;
+				L[i][nrOfLandmarks+3] = sp.z;	L[nrOfLandmarks+3][i] = sp.z;
 				for (int j = 0; j < nrOfLandmarks; j++)
 				{
 					double v = regParas[j];
