@@ -62,7 +62,7 @@ namespace MathUtil
       CalculateCoefficients( flatness );
     }
 
-    public ThinPlateSpline( IEnumerable<DoublePoint3D> anchors, double flatness = 0.0, double confidence = 1.0f )
+    public ThinPlateSpline( IEnumerable<DoublePoint3D> anchors, double flatness = 0.0, double confidence = 1.0 )
     {
       if( anchors == null )
       {

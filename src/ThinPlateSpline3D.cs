@@ -45,7 +45,7 @@ namespace MathUtil
       CalculateCoefficients( flatness );
     }
 
-    public ThinPlateSpline3D( IEnumerable<DoublePoint3DwithValue> anchors, double flatness = 0.0, double confidence = 1.0f )
+    public ThinPlateSpline3D( IEnumerable<DoublePoint3DwithValue> anchors, double flatness = 0.0, double confidence = 1.0 )
     {
       if( anchors == null )
       {
