@@ -151,7 +151,8 @@ namespace MathUtil
             f += (Tmatrix[3] * x0 + Tmatrix[4] * y0) / 2;
          }
          // The semi-axes come from the centered constant term over the eigenvalues of the
-         // quadratic form [[A, B/2], [B/2, C]]. a is paired with quadEigenvalues[1] and b with quadEigenvalues[0].
+         // quadratic form [[A, B/2], [B/2, C]]. a is paired with quadEigenvalues[1] and b with
+         // quadEigenvalues[0].
          a = Math.Sqrt(Math.Abs(-f / quadEigenvalues[1]));
          b = Math.Sqrt(Math.Abs(-f / quadEigenvalues[0]));
          aparam = Tmatrix;
